@@ -1,0 +1,59 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+using Avalonia.Media;
+using CommunityToolkit.Mvvm.Input;
+using StartTooler.Converters;
+using StartTooler.Model;
+using StartTooler.ViewModels.Pages;
+using StartTooler.Views.Pages;
+using System;
+using System.Text.Json;
+
+namespace StartTooler.Views;
+
+public partial class StackSelectionWindow : Window
+{
+    private partial class XamlClosure_14
+    {
+        /// <summary>
+        /// Builds one thumbnail tile per stack entry; bindings have no Source, so they resolve
+        /// against the entry supplied as DataContext.
+        /// </summary>
+        public static object BuildContent(IServiceProvider serviceProvider)
+        {
+            var border = new Border
+            {
+                Width = 80d,
+                Height = 80d,
+                CornerRadius = new CornerRadius(4d),
+                BorderThickness = new Thickness(2d),
+            };
+            // The 2-pixel border thickness stays constant; only its brush changes, so selecting a
+            // photo recolors the frame without shifting the layout.
+            border.Bind(Border.BorderBrushProperty, new Binding("IsCurrent")
+            {
+                Converter = CompareConverters.IsCurrentToBrush,
+            });
+            // The status overlay goes on the border's background, drawn behind the image.
+            border.Bind(Border.BackgroundProperty, new Binding("StatusInfo")
+            {
+                Converter = CompareConverters.StatusToOverlay,
+            });
+
+            var image = new Image();
+            border.Child = image;
+            image.Bind(Image.SourceProperty, new Binding("FileInfo.FilePath")
+            {
+                Converter = LightboxConverters.FilePathToBitmap,
+            });
+            // UniformToFill crops rather than letterboxes, so every photo fills the 80x80 square.
+            image.Stretch = Stretch.UniformToFill;
+
+            return border;
+        }
+    }
+}
