@@ -15,12 +15,12 @@ public partial class CompareFilePickerViewModel : ObservableObject
     public CompareFilePickerViewModel(IReadOnlyList<MediaFile> files, MediaFile exclude)
     {
         // Uses reference identity, so a distinct instance equal to exclude stays in the list.
-        Files = files.Where(f => !ReferenceEquals(f, exclude)).ToList();
+        AvailableFiles = files.Where(f => !ReferenceEquals(f, exclude)).ToList();
         // Null when no other file exists, and Confirm then does nothing.
-        _selectedFile = Files.FirstOrDefault();
+        _selectedFile = AvailableFiles.FirstOrDefault();
     }
 
-    public IReadOnlyList<MediaFile> Files { get; }
+    public IReadOnlyList<MediaFile> AvailableFiles { get; }
 
     public event EventHandler? CloseRequested;
 

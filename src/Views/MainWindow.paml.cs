@@ -369,7 +369,6 @@ public partial class MainWindow : Window
         // 悬浮通知条
         var toastLayer = new Panel
         {
-            IsHitTestVisible = false,
             HorizontalAlignment = HorizontalAlignment.Right,
             VerticalAlignment = VerticalAlignment.Bottom,
             Margin = new Thickness(0, 0, 0, 16),

@@ -7,9 +7,6 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.Input;
 using StartTooler.Converters;
-using StartTooler.Model;
-using StartTooler.ViewModels.Pages;
-using StartTooler.Views.Pages;
 using System;
 using System.Text.Json;
 
@@ -39,14 +36,14 @@ public partial class StackSelectionWindow : Window
                 Converter = CompareConverters.IsCurrentToBrush,
             });
             // The status overlay goes on the border's background, drawn behind the image.
-            border.Bind(Border.BackgroundProperty, new Binding("StatusInfo")
+            border.Bind(Border.BackgroundProperty, new Binding("Status")
             {
                 Converter = CompareConverters.StatusToOverlay,
             });
 
             var image = new Image();
             border.Child = image;
-            image.Bind(Image.SourceProperty, new Binding("FileInfo.FilePath")
+            image.Bind(Image.SourceProperty, new Binding("File.FilePath")
             {
                 Converter = LightboxConverters.FilePathToBitmap,
             });

@@ -11,11 +11,6 @@ namespace StartTooler.Views;
 
 public partial class UploadServerView : UserControl
 {
-    public UploadServerView()
-    {
-        this.InitializeComponent();
-    }
-
     private class UploadServerViewBuilders
     {
         /// <summary>

@@ -2,10 +2,12 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Controls.Primitives;
+using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
+using StartTooler.ViewModels;
 
 namespace StartTooler.Views
 {
@@ -20,6 +22,10 @@ namespace StartTooler.Views
             // Must run before any named control is used, since those fields stay unset until the
             // layout loads.
             InitializeComponent();
+            PresetList.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)UploadServerViewBuilders.BuildRootWrapPanel(null!));
+            PresetList.ItemTemplate = new FuncDataTemplate<int>((_, _) => (Control)UploadServerViewBuilders.BuildSecondaryButton(null!));
+            AddressList.ItemTemplate = new FuncDataTemplate<string>((_, _) => (Control)UploadServerViewBuilders.BuildIpCopyRow(null!));
+            ReceivedList.ItemTemplate = new FuncDataTemplate<ReceivedFile>((_, _) => (Control)UploadServerViewBuilders.BuildStatusPanel(null!));
         }
     }
 }
