@@ -14,7 +14,7 @@ public class AppSettings
     public string CloudServerAddress { get; set; } = "http://127.0.0.1:5280";
 
     public static string FilePath => Path.Combine(
-        Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "StartTooler", "settings.json");
+        Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "StartTooler", "settings.json");
 
     public static AppSettings Load()
     {

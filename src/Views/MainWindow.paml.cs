@@ -61,10 +61,10 @@ public partial class MainWindow : Window
         window.DataContext = viewModel;
 
         // 快捷键
-        AddShortcut(window, "Ctrl+1", viewModel, XamlIlHelpers.GetNavigateToMediaCommandInfo());
-        AddShortcut(window, "Ctrl+2", viewModel, XamlIlHelpers.GetNavigateToUploadServerCommandInfo());
-        AddShortcut(window, "Ctrl+3", viewModel, XamlIlHelpers.GetNavigateToTrashCommandInfo());
-        AddShortcut(window, "Ctrl+4", viewModel, XamlIlHelpers.cxh());
+        AddShortcut(window, "Ctrl+D1", viewModel, XamlIlHelpers.GetNavigateToMediaCommandInfo());
+        AddShortcut(window, "Ctrl+D2", viewModel, XamlIlHelpers.GetNavigateToUploadServerCommandInfo());
+        AddShortcut(window, "Ctrl+D3", viewModel, XamlIlHelpers.GetNavigateToTrashCommandInfo());
+        AddShortcut(window, "Ctrl+D4", viewModel, XamlIlHelpers.cxh());
 
         // Column 0 (80) is the navigation rail. Rows are title bar 38, toolbar 40, content, and
         // status bar 28.
