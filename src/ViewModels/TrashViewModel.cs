@@ -61,36 +61,29 @@ public partial class TrashViewModel : ObservableObject
     {
         var root = _gallery.ProjectPath;
         IsLoading = true;
-        CloudFiles.Clear();
-        LocalFiles.Clear();
+        List<CloudTrashFile> cloud;
         try
         {
-            var local = new List<TrashEntry>();
-            if (!string.IsNullOrEmpty(root))
-                local = ProjectStore.Load(root).Trash;
-            List<CloudTrashFile> cloud;
-            try
-            {
-                cloud = await _cloud.ListTrashAsync();
-            }
-            catch (Exception e)
-            {
-                cloud = new();
-                SetStatus("无法读取云端垃圾筒：" + e.Message, "重试", new AsyncRelayCommand(LoadAsync));
-            }
-            foreach (var item in cloud)
-            {
-                var copy = local.FirstOrDefault(t => t.RelativePath == item.Name);
-                CloudFiles.Add(ToFile(root, item.Name, copy?.StoredName, item.Size, item.DeletedAt));
-            }
-            foreach (var entry in local.Where(t => cloud.All(c => c.Name != t.RelativePath)))
-                LocalFiles.Add(ToFile(root, entry.RelativePath, entry.StoredName, entry.Size, entry.DeletedAt));
+            cloud = await _cloud.ListTrashAsync();
         }
-        finally
+        catch (Exception e)
         {
-            IsLoading = false;
-            Changed();
+            cloud = new();
+            SetStatus("无法读取云端垃圾筒：" + e.Message, "重试", new AsyncRelayCommand(LoadAsync));
         }
+        // Filled only after the await, so two loads in a row do not add the files twice.
+        var local = string.IsNullOrEmpty(root) ? new List<TrashEntry>() : ProjectStore.Load(root).Trash;
+        CloudFiles.Clear();
+        LocalFiles.Clear();
+        foreach (var item in cloud)
+        {
+            var copy = local.FirstOrDefault(t => t.RelativePath == item.Name);
+            CloudFiles.Add(ToFile(root, item.Name, copy?.StoredName, item.Size, item.DeletedAt));
+        }
+        foreach (var entry in local.Where(t => cloud.All(c => c.Name != t.RelativePath)))
+            LocalFiles.Add(ToFile(root, entry.RelativePath, entry.StoredName, entry.Size, entry.DeletedAt));
+        IsLoading = false;
+        Changed();
     }
 
     private static MediaFile ToFile(string? root, string name, string? storedName, long size, long deletedAt) => new()

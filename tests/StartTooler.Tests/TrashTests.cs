@@ -1,0 +1,91 @@
+using Avalonia.Headless.XUnit;
+using StartTooler.Services;
+
+namespace StartTooler.Tests;
+
+public class TrashTests
+{
+    private static readonly DateTime Day = new(2026, 12, 1, 22, 0, 0);
+
+    /// <summary>a.png uploaded, b.png local only, then both deleted; the trash page loaded.</summary>
+    private static async Task<(TestEnv, ViewModels.MainWindowViewModel)> DeleteTwoAsync()
+    {
+        var env = await TestEnv.StartAsync();
+        env.Photo("sub/a.png", Day);
+        env.Photo("b.png", Day, seed: 2);
+        var main = await env.MainAsync();
+        TestEnv.Select(main.Gallery, "a.png");
+        await main.Gallery.UploadSelectedCommand.ExecuteAsync(null);
+        TestEnv.Select(main.Gallery, "b.png");
+        await main.Gallery.DeleteSelectedCommand.ExecuteAsync(null);
+        main.NavigateToTrashCommand.Execute(null);
+        await main.Trash.LoadAsync();
+        return (env, main);
+    }
+
+    [AvaloniaFact]
+    public async Task Deleted_files_split_by_whether_the_cloud_holds_them()
+    {
+        var (env, main) = await DeleteTwoAsync();
+        await using var _ = env;
+        Assert.Empty(main.Gallery.AllFiles);
+        Assert.False(File.Exists(Path.Combine(env.Project, "sub", "a.png")));
+        var cloud = Assert.Single(main.Trash.CloudFiles);
+        var local = Assert.Single(main.Trash.LocalFiles);
+        Assert.Equal("sub/a.png", cloud.RelativePath);
+        Assert.True(File.Exists(cloud.FilePath));
+        Assert.Equal("b.png", local.RelativePath);
+        Assert.Equal(new FileInfo(local.FilePath!).Length, local.Size);
+        Assert.True(local.DeletedAt > 0);
+        Assert.Equal(2, main.Trash.TotalCount);
+    }
+
+    [AvaloniaFact]
+    public async Task Restore_returns_the_file_to_its_folder_and_to_the_cloud_list()
+    {
+        var (env, main) = await DeleteTwoAsync();
+        await using var _ = env;
+
+        await main.Trash.RestoreCommand.ExecuteAsync(main.Trash.CloudFiles[0]);
+
+        Assert.True(File.Exists(Path.Combine(env.Project, "sub", "a.png")));
+        Assert.True(File.Exists(env.CloudFile("sub/a.png")));
+        Assert.Equal(Data.SyncStatus.Synced, Assert.Single(main.Gallery.AllFiles).SyncStatus);
+        Assert.Empty(main.Trash.CloudFiles);
+        Assert.Equal("已恢复 1 个文件", main.Trash.StatusMessage);
+    }
+
+    [AvaloniaFact]
+    public async Task Purge_removes_the_trashed_copy_and_the_cloud_trash_entry_and_empty_trash_the_rest()
+    {
+        var (env, main) = await DeleteTwoAsync();
+        await using var _ = env;
+        var trashed = main.Trash.CloudFiles[0].FilePath!;
+
+        await main.Trash.PurgeCommand.ExecuteAsync(main.Trash.CloudFiles[0]);
+
+        Assert.False(File.Exists(trashed));
+        Assert.Empty(Directory.GetFiles(Path.Combine(env.CloudData, "trash"), "*", SearchOption.AllDirectories));
+        await main.Trash.EmptyTrashCommand.ExecuteAsync(null);
+        Assert.True(main.Trash.IsEmpty);
+        Assert.Empty(ProjectStore.Load(env.Project).Trash);
+        await main.Trash.LoadAsync();
+        Assert.True(main.Trash.IsEmpty);
+    }
+
+    [AvaloniaFact]
+    public async Task A_failed_restore_offers_to_retry_it()
+    {
+        var (env, main) = await DeleteTwoAsync();
+        await using var _ = env;
+        await env.Cloud!.StopAsync();
+
+        main.Trash.ToggleSelectCommand.Execute(main.Trash.CloudFiles[0]);
+        Assert.True(main.Trash.IsMultiSelectMode);
+        await main.Trash.RestoreSelectedCommand.ExecuteAsync(null);
+
+        Assert.Single(main.Trash.CloudFiles);
+        Assert.Equal("重试", main.Trash.StatusActionText);
+        Assert.NotNull(main.Trash.StatusActionCommand);
+    }
+}
