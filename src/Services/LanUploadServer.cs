@@ -122,13 +122,15 @@ public class LanUploadServer
         return saved;
     }
 
+    /// <summary>The filename of a part's Content-Disposition, quoted (browsers, curl) or not (HttpClient).</summary>
     private static string? FileNameOf(string headers)
     {
-        const string key = "filename=\"";
+        const string key = "filename=";
         var at = headers.IndexOf(key, StringComparison.OrdinalIgnoreCase);
         if (at < 0)
             return null;
-        var end = headers.IndexOf('"', at + key.Length);
-        return Path.GetFileName(headers[(at + key.Length)..end].Replace('\\', '/'));
+        var value = headers[(at + key.Length)..];
+        value = value.StartsWith('"') ? value[1..value.IndexOf('"', 1)] : value.Split(';', '\r')[0].Trim();
+        return Path.GetFileName(value.Replace('\\', '/'));
     }
 }

@@ -19,6 +19,8 @@ public partial class StackSelectionWindow : Window
         DataContext = viewModel;
         GridItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)XamlClosure_14.BuildCardContent(null!));
         FilmstripItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)XamlClosure_14.BuildContent(null!));
+        // Also on the way down: focus navigation takes the arrow keys before they bubble up here.
+        AddHandler(KeyDownEvent, OnKeyDown, Avalonia.Interactivity.RoutingStrategies.Tunnel);
         viewModel.CloseRequested += (_, _) => Close();
         viewModel.OrganizeRequested += (_, _) => new OrganizeDialog { DataContext = new OrganizeDialogViewModel(viewModel) }.ShowDialog(this);
     }
