@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -69,7 +70,7 @@ public class ProjectStore
     public void Save()
     {
         Directory.CreateDirectory(DataFolder);
-        File.WriteAllText(MetadataFile, JsonSerializer.Serialize(this, new JsonSerializerOptions { WriteIndented = true }));
+        File.WriteAllText(MetadataFile, JsonSerializer.Serialize(this, new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
     }
 
     public static string ToRelative(string projectPath, string fullPath)

@@ -372,6 +372,7 @@ public partial class GalleryViewModel : ObservableObject
             foreach (var file in files)
             {
                 await _cloud.DownloadAsync(file.RelativePath, file.FilePath!);
+                File.SetLastWriteTime(file.FilePath!, file.Date);
                 file.SyncStatus = SyncStatus.Synced;
                 done++;
                 note.Progress = (double)done / files.Count;

@@ -137,8 +137,9 @@ namespace StartTooler.Views
             if (width <= 0 || containerHeight <= 0) return;
 
             var splitX = vm.SplitPosition * width;
-            // Photo A is clipped to the left of the split so photo B shows through on the right.
-            FileAOverlay.Clip = new Avalonia.Media.RectangleGeometry(new Rect(0, 0, splitX, containerHeight));
+            // Photo A is clipped to the left of the split so photo B shows through on the right. The
+            // clip is in the image's own coordinates, which start where the centred image does.
+            FileAOverlay.Clip = new Avalonia.Media.RectangleGeometry(new Rect(0, 0, Math.Max(0, splitX - FileAOverlay.Bounds.X), containerHeight));
         }
 
         protected override void OnSizeChanged(SizeChangedEventArgs e)

@@ -17,6 +17,8 @@ public partial class StackSelectionWindow : Window
         // Bindings are compiled against StackSelectionViewModel, so the DataContext must be that
         // type.
         DataContext = viewModel;
+        GridItems.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)XamlClosure_14.BuildWrapPanelRoot(null!));
+        FilmstripItems.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)XamlClosure_14.BuildStackPanelRoot(null!));
         GridItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)XamlClosure_14.BuildCardContent(null!));
         FilmstripItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)XamlClosure_14.BuildContent(null!));
         // Also on the way down: focus navigation takes the arrow keys before they bubble up here.

@@ -1,5 +1,13 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Input.Raw;
+using Avalonia.Platform.Storage;
+using StartTooler.Views;
 using StartTooler.Services;
+using Path = System.IO.Path;
 using StartTooler.ViewModels;
 
 namespace StartTooler.Tests;
@@ -73,22 +81,39 @@ public class GalleryTests
     }
 
     [AvaloniaFact]
-    public async Task A_drop_copies_the_photos_into_the_project_and_shows_them()
+    public async Task Dropping_on_the_window_shows_the_count_and_imports_the_photos()
     {
         await using var env = await TestEnv.StartAsync(cloud: false);
         env.Photo("a.png", Day1);
-        var gallery = (await env.MainAsync()).Gallery;
+        var window = new MainWindow();
+        window.Show();
+        var main = (MainWindowViewModel)window.DataContext!;
+        await TestEnv.ScanAsync(main.Gallery);
         var outside = Directory.CreateTempSubdirectory().FullName;
-        var dropped = Path.Combine(outside, "a.png");
-        File.Copy(Path.Combine(env.Project, "a.png"), dropped);
+        File.Copy(Path.Combine(env.Project, "a.png"), Path.Combine(outside, "a.png"));
         File.WriteAllText(Path.Combine(outside, "readme.txt"), "x");
+        var data = new DataObject();
+        data.Set(DataFormats.Files, new IStorageItem[] { LocalFile(Path.Combine(outside, "a.png")), LocalFile(Path.Combine(outside, "readme.txt")) });
+        var point = new Point(600, 400);
+        MainWindowTests.RenderUntilHit(window, point);
 
-        var count = await gallery.ImportAsync(new[] { dropped, Path.Combine(outside, "readme.txt") });
+        window.DragDrop(point, RawDragEventType.DragEnter, data, DragDropEffects.Copy);
+        Assert.True(window.FindControl<Border>("DragDropOverlay")!.IsVisible);
+        Assert.Equal("2 个文件", window.FindControl<TextBlock>("DragDropFileCount")!.Text);
+        window.DragDrop(point, RawDragEventType.Drop, data, DragDropEffects.Copy);
+        for (var i = 0; i < 200 && main.StatusMessage == null; i++)
+            await Task.Delay(10);
 
-        Assert.Equal(1, count);
+        Assert.False(window.FindControl<Border>("DragDropOverlay")!.IsVisible);
+        Assert.Equal("已导入 1 张照片", main.StatusMessage);
         Assert.True(File.Exists(Path.Combine(env.Project, "a (1).png")));
-        Assert.Equal(2, gallery.AllFiles.Count);
+        Assert.Equal(2, main.Gallery.AllFiles.Count);
+        window.Close();
     }
+
+    /// <summary>A dropped file as the platform hands it over (the platform's own file item, which user code may not implement).</summary>
+    private static IStorageItem LocalFile(string path) => (IStorageItem)Activator.CreateInstance(
+        typeof(IStorageItem).Assembly.GetType("Avalonia.Platform.Storage.FileIO.BclStorageFile")!, new FileInfo(path))!;
 
     [AvaloniaFact]
     public async Task Settings_survive_a_restart_and_without_a_project_refresh_is_off()

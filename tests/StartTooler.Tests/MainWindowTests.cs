@@ -24,14 +24,19 @@ public class MainWindowTests
     public static void Click(Window window, Control control)
     {
         var point = control.TranslatePoint(new Point(control.Bounds.Width / 2, control.Bounds.Height / 2), window)!.Value;
-        // Input goes by the last rendered frame, so render until the control is there to be hit.
+        RenderUntilHit(window, point);
+        window.MouseDown(point, MouseButton.Left);
+        window.MouseUp(point, MouseButton.Left);
+    }
+
+    /// <summary>Input goes by the last rendered frame, so render until something is there to be hit.</summary>
+    public static void RenderUntilHit(Window window, Point point)
+    {
         for (var i = 0; i < 50 && window.InputHitTest(point) == null; i++)
         {
             AvaloniaHeadlessPlatform.ForceRenderTimerTick();
             Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         }
-        window.MouseDown(point, MouseButton.Left);
-        window.MouseUp(point, MouseButton.Left);
     }
 
     [AvaloniaFact]
