@@ -312,6 +312,35 @@ public partial class GalleryViewModel : ObservableObject
         return path;
     }
 
+    /// <summary>
+    /// Runs one step per file under a progress notification. Cancel takes effect between files, so
+    /// the file in flight completes; the first error ends the batch.
+    /// </summary>
+    private static async Task RunBatchAsync(IReadOnlyList<MediaFile> files, string verb, Func<bool> cancelled, Func<MediaFile, Task> step)
+    {
+        var note = Notify.Show(verb + "中", $"0 / {files.Count}", NotificationType.Info, 0);
+        var done = 0;
+        string? error = null;
+        try
+        {
+            foreach (var file in files.TakeWhile(_ => !cancelled()))
+            {
+                await step(file);
+                done++;
+                note.Progress = (double)done / files.Count;
+                note.Body = $"{done} / {files.Count}";
+            }
+        }
+        catch (Exception e)
+        {
+            error = e.Message;
+        }
+        note.Progress = null;
+        (note.Title, note.Type) = error != null ? (verb + "失败", NotificationType.Error)
+            : cancelled() ? (verb + "已取消", NotificationType.Warning) : (verb + "完成", NotificationType.Success);
+        note.Body = $"完成 {done} / {files.Count}" + (error != null ? "：" + error : "");
+    }
+
     [RelayCommand]
     private async Task UploadSelectedAsync()
     {
@@ -323,33 +352,12 @@ public partial class GalleryViewModel : ObservableObject
         }
         IsUploading = true;
         _cancelUpload = false;
-        var note = Notify.Show("正在上传", $"0 / {files.Count}", NotificationType.Info, 0);
-        var done = 0;
-        string? error = null;
-        try
+        await RunBatchAsync(files, "上传", () => _cancelUpload, async file =>
         {
-            // Cancel takes effect between files, so the file in flight completes.
-            foreach (var file in files.TakeWhile(_ => !_cancelUpload))
-            {
-                await _cloud.UploadAsync(file.RelativePath, file.FilePath!);
-                file.SyncStatus = SyncStatus.Synced;
-                done++;
-                note.Progress = (double)done / files.Count;
-                note.Body = $"{done} / {files.Count}";
-            }
-        }
-        catch (Exception e)
-        {
-            error = e.Message;
-        }
-        finally
-        {
-            IsUploading = false;
-        }
-        note.Progress = null;
-        (note.Title, note.Type) = error != null ? ("上传失败", NotificationType.Error)
-            : _cancelUpload ? ("上传已取消", NotificationType.Warning) : ("上传完成", NotificationType.Success);
-        note.Body = $"已上传 {done} / {files.Count}" + (error != null ? "：" + error : "");
+            await _cloud.UploadAsync(file.RelativePath, file.FilePath!);
+            file.SyncStatus = SyncStatus.Synced;
+        });
+        IsUploading = false;
         OnPropertyChanged(nameof(DetailText));
     }
 
@@ -365,28 +373,12 @@ public partial class GalleryViewModel : ObservableObject
             Notify.Show("所选文件都已在本地", null, NotificationType.Info);
             return;
         }
-        var note = Notify.Show("正在下载", $"0 / {files.Count}", NotificationType.Info, 0);
-        var done = 0;
-        try
+        await RunBatchAsync(files, "下载", () => false, async file =>
         {
-            foreach (var file in files)
-            {
-                await _cloud.DownloadAsync(file.RelativePath, file.FilePath!);
-                File.SetLastWriteTime(file.FilePath!, file.Date);
-                file.SyncStatus = SyncStatus.Synced;
-                done++;
-                note.Progress = (double)done / files.Count;
-            }
-            (note.Title, note.Type) = ("下载完成", NotificationType.Success);
-        }
-        catch (Exception e)
-        {
-            (note.Title, note.Type) = ("下载失败", NotificationType.Error);
-            note.Body = e.Message;
-        }
-        note.Progress = null;
-        if (note.Type == NotificationType.Success)
-            note.Body = $"已下载 {done} 个文件";
+            await _cloud.DownloadAsync(file.RelativePath, file.FilePath!);
+            File.SetLastWriteTime(file.FilePath!, file.Date);
+            file.SyncStatus = SyncStatus.Synced;
+        });
         OnPropertyChanged(nameof(DetailText));
     }
 
@@ -457,36 +449,16 @@ public partial class GalleryViewModel : ObservableObject
         }
         IsTagging = true;
         _cancelTagging = false;
-        var note = Notify.Show("AI 打标中", $"0 / {files.Count}", NotificationType.Info, 0);
         var store = ProjectStore.Load(ProjectPath!);
-        var done = 0;
-        string? error = null;
-        try
+        await RunBatchAsync(files, "AI 打标", () => _cancelTagging, async file =>
         {
-            foreach (var file in files.TakeWhile(_ => !_cancelTagging))
-            {
-                var result = await _cloud.AnalyzeAsync(file.FilePath!);
-                var meta = store.Meta(file.RelativePath);
-                file.Tags = meta.Tags = result.Tags;
-                file.Score = meta.Score = result.Score;
-                store.Save();
-                done++;
-                note.Progress = (double)done / files.Count;
-                note.Body = $"{done} / {files.Count}";
-            }
-        }
-        catch (Exception e)
-        {
-            error = e.Message;
-        }
-        finally
-        {
-            IsTagging = false;
-        }
-        note.Progress = null;
-        (note.Title, note.Type) = error != null ? ("AI 打标失败", NotificationType.Error)
-            : _cancelTagging ? ("AI 打标已取消", NotificationType.Warning) : ("AI 打标完成", NotificationType.Success);
-        note.Body = $"已打标 {done} / {files.Count}" + (error != null ? "：" + error : "");
+            var result = await _cloud.AnalyzeAsync(file.FilePath!);
+            var meta = store.Meta(file.RelativePath);
+            file.Tags = meta.Tags = result.Tags;
+            file.Score = meta.Score = result.Score;
+            store.Save();
+        });
+        IsTagging = false;
         SortCurrentFiles();
     }
 
