@@ -165,13 +165,15 @@ public partial class GalleryViewModel : ObservableObject
         }
     }
 
+    private static bool IsPhoto(string path) => PhotoExtensions.Contains(Path.GetExtension(path).ToLowerInvariant());
+
     private static IEnumerable<string> EnumeratePhotos(string root)
     {
         var options = new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true };
         var dataFolder = Path.Combine(root, ProjectStore.DataFolderName) + Path.DirectorySeparatorChar;
         return Directory.EnumerateFiles(root, "*", options)
             .Where(p => !p.StartsWith(dataFolder, StringComparison.Ordinal)
-                        && PhotoExtensions.Contains(Path.GetExtension(p).ToLowerInvariant()));
+                        && IsPhoto(p));
     }
 
     /// <summary>Marks the local files the cloud holds as synced and adds the cloud-only ones.</summary>
@@ -291,7 +293,7 @@ public partial class GalleryViewModel : ObservableObject
     {
         var root = ProjectPath!;
         var count = 0;
-        foreach (var path in paths.Where(p => File.Exists(p) && PhotoExtensions.Contains(Path.GetExtension(p).ToLowerInvariant())))
+        foreach (var path in paths.Where(p => File.Exists(p) && IsPhoto(p)))
         {
             await Task.Run(() => File.Copy(path, FreeName(Path.Combine(root, Path.GetFileName(path)))));
             count++;

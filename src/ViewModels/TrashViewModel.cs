@@ -72,25 +72,25 @@ public partial class TrashViewModel : ObservableObject
             SetStatus("无法读取云端垃圾筒：" + e.Message, "重试", new AsyncRelayCommand(LoadAsync));
         }
         // Filled only after the await, so two loads in a row do not add the files twice.
-        var local = string.IsNullOrEmpty(root) ? new List<TrashEntry>() : ProjectStore.Load(root).Trash;
+        var store = string.IsNullOrEmpty(root) ? null : ProjectStore.Load(root);
+        var local = store?.Trash ?? new List<TrashEntry>();
         CloudFiles.Clear();
         LocalFiles.Clear();
         foreach (var item in cloud)
         {
             var copy = local.FirstOrDefault(t => t.RelativePath == item.Name);
-            CloudFiles.Add(ToFile(root, item.Name, copy?.StoredName, item.Size, item.DeletedAt));
+            CloudFiles.Add(ToFile(store, item.Name, copy?.StoredName, item.Size, item.DeletedAt));
         }
         foreach (var entry in local.Where(t => cloud.All(c => c.Name != t.RelativePath)))
-            LocalFiles.Add(ToFile(root, entry.RelativePath, entry.StoredName, entry.Size, entry.DeletedAt));
+            LocalFiles.Add(ToFile(store, entry.RelativePath, entry.StoredName, entry.Size, entry.DeletedAt));
         IsLoading = false;
         Changed();
     }
 
-    private static MediaFile ToFile(string? root, string name, string? storedName, long size, long deletedAt) => new()
+    private static MediaFile ToFile(ProjectStore? store, string name, string? storedName, long size, long deletedAt) => new()
     {
         RelativePath = name,
-        FilePath = root != null && storedName != null
-            ? Path.Combine(root, ProjectStore.DataFolderName, "trash", storedName) : null,
+        FilePath = store != null && storedName != null ? Path.Combine(store.TrashFolder, storedName) : null,
         Size = size,
         DeletedAt = deletedAt,
         SyncStatus = storedName == null ? SyncStatus.RemoteOnly : SyncStatus.LocalOnly,
