@@ -19,7 +19,8 @@ public class TrashTests
         TestEnv.Select(main.Gallery, "b.png");
         await main.Gallery.DeleteSelectedCommand.ExecuteAsync(null);
         main.NavigateToTrashCommand.Execute(null);
-        await main.Trash.LoadAsync();
+        while (main.Trash.IsLoading) // the load the page itself starts
+            await Task.Delay(10);
         return (env, main);
     }
 
