@@ -114,6 +114,13 @@ public partial class GalleryViewModel : ObservableObject
     [RelayCommand(CanExecute = nameof(CanRefresh))]
     private async Task RefreshAsync()
     {
+        if (!HasProject)
+        {
+            // A blank project folder was saved: back to the state with no project.
+            _allFiles = new();
+            BuildGroups();
+            return;
+        }
         var root = ProjectPath!;
         IsScanning = true;
         ScanProgress = new ScanProgress(0, null);
@@ -426,8 +433,10 @@ public partial class GalleryViewModel : ObservableObject
             var entry = new TrashEntry { RelativePath = file.RelativePath, Size = file.Size, DeletedAt = ProjectStore.NowMs() };
             if (file.HasLocalCopy)
             {
-                entry.StoredName = $"{entry.DeletedAt}_{file.FileName}";
-                File.Move(file.FilePath!, Path.Combine(store.TrashFolder, entry.StoredName));
+                // Same-named files can be deleted within one millisecond: each copy gets a free name.
+                var stored = FreeName(Path.Combine(store.TrashFolder, $"{entry.DeletedAt}_{file.FileName}"));
+                entry.StoredName = Path.GetFileName(stored);
+                File.Move(file.FilePath!, stored);
                 store.Trash.RemoveAll(t => t.RelativePath == file.RelativePath);
                 store.Trash.Add(entry);
             }

@@ -134,5 +134,14 @@ public class GalleryTests
         Assert.Equal(env.Project, second.Settings.ProjectPath);
         Assert.Equal("http://127.0.0.1:6000", second.Settings.CloudServerAddress);
         Assert.Equal(env.Project, second.Gallery.ProjectPath);
+
+        // A blank folder saved: back to no project, the photos gone from the gallery.
+        await TestEnv.ScanAsync(second.Gallery);
+        second.Settings.ProjectPath = " ";
+        second.Settings.SaveCommand.Execute(null);
+        Assert.Empty(second.Gallery.AllFiles);
+        Assert.Empty(second.Gallery.CurrentFiles);
+        Assert.Equal("未设置项目文件夹", second.Gallery.SummaryText);
+        Assert.False(second.Gallery.RefreshCommand.CanExecute(null));
     }
 }

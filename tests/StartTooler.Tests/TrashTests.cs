@@ -42,6 +42,25 @@ public class TrashTests
     }
 
     [AvaloniaFact]
+    public async Task Same_named_photos_deleted_together_each_restore_into_their_own_folder()
+    {
+        await using var env = await TestEnv.StartAsync();
+        var names = Enumerable.Range(1, 12).Select(n => $"n{n:00}/IMG_0001.png").ToList();
+        foreach (var name in names)
+            env.Photo(name, Day);
+        var main = await env.MainAsync();
+        TestEnv.Select(main.Gallery, "IMG_0001.png");
+        await main.Gallery.DeleteSelectedCommand.ExecuteAsync(null);
+        await main.Trash.LoadAsync();
+
+        Assert.Equal(names, main.Trash.LocalFiles.Select(f => f.RelativePath).Order());
+        main.Trash.SelectAllCommand.Execute(null);
+        await main.Trash.RestoreSelectedCommand.ExecuteAsync(null);
+        Assert.All(names, name => Assert.True(File.Exists(Path.Combine(env.Project, name))));
+        Assert.True(main.Trash.IsEmpty);
+    }
+
+    [AvaloniaFact]
     public async Task Restore_returns_the_file_to_its_folder_and_to_the_cloud_list()
     {
         var (env, main) = await DeleteTwoAsync();
