@@ -65,10 +65,13 @@ public partial class TrashViewModel : ObservableObject
         try
         {
             cloud = await _cloud.ListTrashAsync();
+            SetStatus(null);
         }
         catch (Exception e)
         {
             cloud = new();
+            // Until the cloud trash is read, any trashed file may still be held there: none is listed.
+            root = null;
             SetStatus("无法读取云端垃圾筒：" + e.Message, "重试", new AsyncRelayCommand(LoadAsync));
         }
         // Filled only after the await, so two loads in a row do not add the files twice.
@@ -105,7 +108,7 @@ public partial class TrashViewModel : ObservableObject
         OnPropertyChanged(nameof(HasLocalFiles));
     }
 
-    private void SetStatus(string message, string? actionText = null, IRelayCommand? action = null)
+    private void SetStatus(string? message, string? actionText = null, IRelayCommand? action = null)
     {
         StatusMessage = message;
         StatusActionText = actionText;

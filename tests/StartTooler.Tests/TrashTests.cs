@@ -1,4 +1,5 @@
 using Avalonia.Headless.XUnit;
+using CommunityToolkit.Mvvm.Input;
 using StartTooler.Services;
 
 namespace StartTooler.Tests;
@@ -94,18 +95,30 @@ public class TrashTests
     }
 
     [AvaloniaFact]
-    public async Task A_failed_restore_offers_to_retry_it()
+    public async Task While_the_cloud_trash_cannot_be_read_nothing_is_listed_and_a_good_load_clears_the_message()
     {
         var (env, main) = await DeleteTwoAsync();
         await using var _ = env;
-        await env.Cloud!.StopAsync();
+        var address = main.Settings.CloudServerAddress;
+        main.Settings.CloudServerAddress = $"http://127.0.0.1:{TestEnv.FreePort()}";
+        main.Settings.SaveCommand.Execute(null);
 
         main.Trash.ToggleSelectCommand.Execute(main.Trash.CloudFiles[0]);
         Assert.True(main.Trash.IsMultiSelectMode);
         await main.Trash.RestoreSelectedCommand.ExecuteAsync(null);
-
         Assert.Single(main.Trash.CloudFiles);
         Assert.Equal("重试", main.Trash.StatusActionText);
-        Assert.NotNull(main.Trash.StatusActionCommand);
+
+        // A new load: the cloud may still hold any trashed file, so none can be restored or purged.
+        await main.Trash.LoadAsync();
+        Assert.True(main.Trash.IsEmpty);
+        Assert.StartsWith("无法读取云端垃圾筒", main.Trash.StatusMessage);
+
+        main.Settings.CloudServerAddress = address;
+        main.Settings.SaveCommand.Execute(null);
+        await ((IAsyncRelayCommand)main.Trash.StatusActionCommand!).ExecuteAsync(null);
+        Assert.Null(main.Trash.StatusMessage);
+        Assert.Null(main.Trash.StatusActionCommand);
+        Assert.Equal((1, 1), (main.Trash.CloudFiles.Count, main.Trash.LocalFiles.Count));
     }
 }
