@@ -50,6 +50,9 @@ public partial class MediaFile : ObservableObject
     [ObservableProperty]
     private bool _isSelected;
 
+    /// <summary>The local copy comes and goes with the sync status; the tile's picture binds FilePath.</summary>
+    partial void OnSyncStatusChanged(SyncStatus value) => OnPropertyChanged(nameof(FilePath));
+
     public bool HasLocalCopy => SyncStatus != SyncStatus.RemoteOnly;
 
     public bool IsInCloud => SyncStatus != SyncStatus.LocalOnly;

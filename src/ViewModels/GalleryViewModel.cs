@@ -460,10 +460,12 @@ public partial class GalleryViewModel : ObservableObject
         }
         IsTagging = true;
         _cancelTagging = false;
-        var store = ProjectStore.Load(ProjectPath!);
+        var root = ProjectPath!;
         await RunBatchAsync(files, "AI 打标", () => _cancelTagging, async file =>
         {
             var result = await _cloud.AnalyzeAsync(file.FilePath!);
+            // Read anew for each photo, so that tags saved in a dialog meanwhile stay.
+            var store = ProjectStore.Load(root);
             var meta = store.Meta(file.RelativePath);
             file.Tags = meta.Tags = result.Tags;
             file.Score = meta.Score = result.Score;

@@ -209,9 +209,6 @@ public partial class MainWindow : Window
         var sortCombo = new ComboBox();
         toolbar.Children.Add(sortCombo);
         DockPanel.SetDock(sortCombo, Dock.Right);
-        // The SelectedIndex binding relies on the order of the two items added below: 0 is time, 1
-        // is rating.
-        sortCombo.Bind(SelectingItemsControl.SelectedIndexProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dil()));
         sortCombo.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dii()));
         ToolTip.SetTip(sortCombo, "排序方式");
         sortCombo.Classes.Add("sort-combo");
@@ -219,6 +216,9 @@ public partial class MainWindow : Window
         sortCombo.Margin = new Thickness(0, 0, 8, 0);
         sortCombo.Items.Add(CreateSortItem("M7,4 L7,16 M4,7 L7,4 L10,7 M2,18 L13,18", "时间"));
         sortCombo.Items.Add(CreateSortItem("M12,2 L15,8 L22,9 L17,14 L18,21 L12,18 L6,21 L7,14 L2,9 L9,8 Z", "评分"));
+        // The SelectedIndex binding relies on the order of the two items added above: 0 is time, 1
+        // is rating.
+        sortCombo.Bind(SelectingItemsControl.SelectedIndexProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dil()));
 
         // This group is shown only when dii is true. Each button inside also has its own
         // visibility binding, so both conditions must hold.

@@ -23,6 +23,8 @@ public static class CloudStubServer
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
+        // Subframes are often larger than the server's default 30 MB request body limit.
+        builder.WebHost.ConfigureKestrel(options => options.Limits.MaxRequestBodySize = null);
         builder.Logging.ClearProviders();
         var app = builder.Build();
         var files = Path.Combine(dataFolder, "files");

@@ -1,5 +1,6 @@
 using Avalonia.Headless.XUnit;
 using StartTooler.Services;
+using StartTooler.ViewModels;
 
 namespace StartTooler.Tests;
 
@@ -13,10 +14,16 @@ public class AiTests
         await using var env = await TestEnv.StartAsync();
         env.Photo("sharp.png", Day, sharp: true);
         env.Photo("flat.png", Day, sharp: false);
+        env.Photo("other.png", Day, seed: 3);
         var main = await env.MainAsync();
         TestEnv.Select(main.Gallery, "sharp.png", "flat.png");
 
-        await main.Gallery.StartAiTaggingCommand.ExecuteAsync(null);
+        var tagging = main.Gallery.StartAiTaggingCommand.ExecuteAsync(null);
+        // A tag saved in the dialog while the batch runs stays.
+        var edit = new EditTagsDialogViewModel(main.Gallery.AllFiles.Single(f => f.FileName == "other.png"), env.Project);
+        edit.Tags.Add("M42");
+        edit.SaveCommand.Execute(null);
+        await tagging;
 
         var sharp = main.Gallery.AllFiles.Single(f => f.FileName == "sharp.png");
         var flat = main.Gallery.AllFiles.Single(f => f.FileName == "flat.png");
@@ -28,6 +35,7 @@ public class AiTests
         var reread = again.Gallery.AllFiles.Single(f => f.FileName == "sharp.png");
         Assert.Equal(sharp.Score, reread.Score);
         Assert.Equal(sharp.Tags, reread.Tags);
+        Assert.Equal(new[] { "M42" }, again.Gallery.AllFiles.Single(f => f.FileName == "other.png").Tags);
     }
 
     [AvaloniaFact]

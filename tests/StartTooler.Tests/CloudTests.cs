@@ -1,6 +1,10 @@
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using StartTooler.Data;
 using StartTooler.Services;
+using StartTooler.ViewModels;
+using StartTooler.Views;
 
 namespace StartTooler.Tests;
 
@@ -32,7 +36,10 @@ public class CloudTests
         var synced = env.Photo("a.png", Day);
         var localOnly = env.Photo("b.png", Day, seed: 2);
         var bytes = File.ReadAllBytes(synced);
-        var gallery = (await env.MainAsync()).Gallery;
+        var window = new MainWindow();
+        window.Show();
+        var gallery = ((MainWindowViewModel)window.DataContext!).Gallery;
+        await TestEnv.ScanAsync(gallery);
         TestEnv.Select(gallery, "a.png");
         await gallery.UploadSelectedCommand.ExecuteAsync(null);
         TestEnv.Select(gallery, "b.png");
@@ -50,6 +57,9 @@ public class CloudTests
 
         Assert.Equal(bytes, File.ReadAllBytes(synced));
         Assert.Equal(SyncStatus.Synced, cloudOnly.SyncStatus);
+        window.UpdateLayout();
+        Assert.NotNull(window.GetVisualDescendants().OfType<Image>().First(i => i.DataContext == cloudOnly).Source);
+        window.Close();
     }
 
     [AvaloniaFact]

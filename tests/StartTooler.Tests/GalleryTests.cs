@@ -5,6 +5,7 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Input.Raw;
 using Avalonia.Platform.Storage;
+using Avalonia.VisualTree;
 using StartTooler.Views;
 using StartTooler.Services;
 using Path = System.IO.Path;
@@ -48,11 +49,18 @@ public class GalleryTests
         store.Meta("early.png").Score = 40;
         store.Meta("late.png").Score = 90;
         store.Save();
-        var gallery = (await env.MainAsync()).Gallery;
+        var window = new MainWindow();
+        window.Show();
+        var gallery = ((MainWindowViewModel)window.DataContext!).Gallery;
+        await TestEnv.ScanAsync(gallery);
+        window.UpdateLayout();
+        var combo = window.GetVisualDescendants().OfType<ComboBox>().Single(c => c.Classes.Contains("sort-combo"));
 
+        Assert.Equal(0, combo.SelectedIndex); // 时间 shows from the start
         Assert.Equal(new[] { "early.png", "middle.png", "late.png" }, gallery.CurrentFiles.Select(f => f.FileName));
-        gallery.SortIndex = 1;
+        combo.SelectedIndex = 1;
         Assert.Equal(new[] { "late.png", "early.png", "middle.png" }, gallery.CurrentFiles.Select(f => f.FileName));
+        window.Close();
     }
 
     [AvaloniaFact]
