@@ -17,6 +17,10 @@ namespace StartTooler.Views
         {
             InitializeComponent();
             Closed += OnClosed;
+            // Also on the way down: a focused toolbar button would take Space before it bubbles up here.
+            AddHandler(KeyDownEvent, OnKeyDown, RoutingStrategies.Tunnel);
+            // The split grid is laid out only once it is shown: place the line and the clip then.
+            SplitContainer.SizeChanged += (_, _) => OnVmPropertyChanged(DataContext, new PropertyChangedEventArgs(nameof(CompareViewModel.SplitPosition)));
         }
 
         private void OnClosed(object sender, EventArgs e)

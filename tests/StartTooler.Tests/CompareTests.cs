@@ -1,6 +1,11 @@
+using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.VisualTree;
 using StartTooler.Data;
 using StartTooler.ViewModels;
+using StartTooler.Views;
 
 namespace StartTooler.Tests;
 
@@ -51,6 +56,35 @@ public class CompareTests
         await Task.Delay(300);
         Assert.Equal(stopped, flips);
         Assert.False(vm.IsBlinking);
+    }
+
+    [AvaloniaFact]
+    public async Task Split_starts_with_the_line_in_the_middle_and_space_blinks_after_a_button_click()
+    {
+        await using var env = await TestEnv.StartAsync(cloud: false);
+        var a = new MediaFile { RelativePath = "a.png", FilePath = env.Photo("a.png", DateTime.Now) };
+        var b = new MediaFile { RelativePath = "b.png", FilePath = env.Photo("b.png", DateTime.Now, seed: 2) };
+        using var vm = new CompareViewModel(a, b);
+        var window = new CompareWindow { DataContext = vm };
+        window.Show();
+
+        window.KeyPressQwerty(PhysicalKey.Digit2, RawInputModifiers.None);
+        window.UpdateLayout();
+        var container = window.FindControl<Grid>("SplitContainer")!;
+        var slider = window.FindControl<Border>("SplitSlider")!;
+        var overlay = window.FindControl<Image>("FileAOverlay")!;
+        Assert.Equal(container.Bounds.Width / 2, slider.Margin.Left + slider.Bounds.Width / 2, 3);
+        Assert.Equal(container.Bounds.Width / 2, overlay.Bounds.X + overlay.Clip!.Bounds.Width, 3);
+
+        var blinkMode = window.GetVisualDescendants().OfType<Button>().Single(x => (string?)ToolTip.GetTip(x) == "闪烁对比 (3)");
+        MainWindowTests.Click(window, blinkMode);
+        window.KeyPressQwerty(PhysicalKey.Space, RawInputModifiers.None);
+        Assert.True(vm.IsBlinking);
+        window.KeyPressQwerty(PhysicalKey.Space, RawInputModifiers.None);
+        Assert.False(vm.IsBlinking);
+        window.KeyPressQwerty(PhysicalKey.Digit1, RawInputModifiers.None);
+        Assert.True(vm.IsSideBySide);
+        window.Close();
     }
 
     [AvaloniaFact]

@@ -1,6 +1,9 @@
+using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.VisualTree;
 using StartTooler.Services;
 using StartTooler.ViewModels;
 using StartTooler.Views;
@@ -49,6 +52,28 @@ public class StackTests
         Assert.True(vm.IsFilmstripView);
         window.KeyPressQwerty(PhysicalKey.Escape, RawInputModifiers.None);
         Assert.False(window.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task A_photo_overlaid_on_itself_lies_exactly_over_itself()
+    {
+        var (env, _, vm) = await StackOfFourAsync();
+        await using var _ = env;
+        var window = new StackSelectionWindow(vm);
+        window.Show();
+        window.KeyPressQwerty(PhysicalKey.Digit3, RawInputModifiers.Control);
+        vm.ShowOverlay = true;
+        vm.ZoomScale = 2;
+        window.UpdateLayout();
+
+        Assert.Same(vm.ReferencePhoto, vm.CurrentPhoto);
+        var shown = window.GetVisualDescendants().OfType<Image>().Where(i => i.IsEffectivelyVisible).ToList();
+        var overlay = shown.Single(i => i.Opacity < 1);
+        var current = shown.Where(i => i != overlay).MaxBy(i => i.TranslatePoint(default, window)!.Value.X)!;
+        Assert.NotNull(overlay.Source);
+        Assert.Equal(current.TranslatePoint(default, window), overlay.TranslatePoint(default, window));
+        Assert.Equal(current.Bounds.Size, overlay.Bounds.Size);
+        window.Close();
     }
 
     [AvaloniaFact]
