@@ -17,8 +17,10 @@ namespace StartTooler.Views
         {
             InitializeComponent();
             Closed += OnClosed;
-            // Also on the way down: a focused toolbar button would take Space before it bubbles up here.
+            // Also on the way down: a focused toolbar button would take Space before it bubbles up here,
+            // and would take Space's key-up as a click.
             AddHandler(KeyDownEvent, OnKeyDown, RoutingStrategies.Tunnel);
+            AddHandler(KeyUpEvent, (_, e) => e.Handled |= e.Key == Key.Space, RoutingStrategies.Tunnel);
             // The split grid is laid out only once it is shown: place the line and the clip then.
             SplitContainer.SizeChanged += (_, _) => OnVmPropertyChanged(DataContext, new PropertyChangedEventArgs(nameof(CompareViewModel.SplitPosition)));
         }

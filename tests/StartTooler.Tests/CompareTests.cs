@@ -76,12 +76,20 @@ public class CompareTests
         Assert.Equal(container.Bounds.Width / 2, slider.Margin.Left + slider.Bounds.Width / 2, 3);
         Assert.Equal(container.Bounds.Width / 2, overlay.Bounds.X + overlay.Clip!.Bounds.Width, 3);
 
-        var blinkMode = window.GetVisualDescendants().OfType<Button>().Single(x => (string?)ToolTip.GetTip(x) == "闪烁对比 (3)");
-        MainWindowTests.Click(window, blinkMode);
-        window.KeyPressQwerty(PhysicalKey.Space, RawInputModifiers.None);
+        Button ToolbarButton(string tip) => window.GetVisualDescendants().OfType<Button>().Single(x => (string?)ToolTip.GetTip(x) == tip);
+        void Space()
+        {
+            window.KeyPressQwerty(PhysicalKey.Space, RawInputModifiers.None);
+            window.KeyReleaseQwerty(PhysicalKey.Space, RawInputModifiers.None);
+        }
+        MainWindowTests.Click(window, ToolbarButton("闪烁对比 (3)"));
+        Space();
         Assert.True(vm.IsBlinking);
-        window.KeyPressQwerty(PhysicalKey.Space, RawInputModifiers.None);
+        MainWindowTests.Click(window, ToolbarButton("左右交换"));
+        Assert.Same(b, vm.FileA);
+        Space(); // goes to the window, not to the focused swap button
         Assert.False(vm.IsBlinking);
+        Assert.Same(b, vm.FileA);
         window.KeyPressQwerty(PhysicalKey.Digit1, RawInputModifiers.None);
         Assert.True(vm.IsSideBySide);
         window.Close();
