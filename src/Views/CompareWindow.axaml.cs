@@ -23,6 +23,8 @@ namespace StartTooler.Views
             AddHandler(KeyUpEvent, (_, e) => e.Handled |= e.Key == Key.Space, RoutingStrategies.Tunnel);
             // The split grid is laid out only once it is shown: place the line and the clip then.
             SplitContainer.SizeChanged += (_, _) => OnVmPropertyChanged(DataContext, new PropertyChangedEventArgs(nameof(CompareViewModel.SplitPosition)));
+            // Photo A's width and left edge change with its shape when the photos are swapped.
+            FileAOverlay.SizeChanged += (_, _) => UpdateOverlayClip(SplitContainer.Bounds.Width);
         }
 
         private void OnClosed(object sender, EventArgs e)

@@ -3,6 +3,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.VisualTree;
+using SkiaSharp;
 using StartTooler.Data;
 using StartTooler.ViewModels;
 using StartTooler.Views;
@@ -59,11 +60,14 @@ public class CompareTests
     }
 
     [AvaloniaFact]
-    public async Task Split_starts_with_the_line_in_the_middle_and_space_blinks_after_a_button_click()
+    public async Task Split_cuts_A_at_the_middle_line_before_and_after_a_swap_and_space_blinks_after_a_button_click()
     {
         await using var env = await TestEnv.StartAsync(cloud: false);
         var a = new MediaFile { RelativePath = "a.png", FilePath = env.Photo("a.png", DateTime.Now) };
-        var b = new MediaFile { RelativePath = "b.png", FilePath = env.Photo("b.png", DateTime.Now, seed: 2) };
+        var b = new MediaFile { RelativePath = "b.png", FilePath = Path.Combine(env.Project, "b.png") };
+        using (var portrait = new SKBitmap(48, 64))
+        using (var file = System.IO.File.Create(b.FilePath))
+            portrait.Encode(file, SKEncodedImageFormat.Png, 100);
         using var vm = new CompareViewModel(a, b);
         var window = new CompareWindow { DataContext = vm };
         window.Show();
@@ -74,7 +78,12 @@ public class CompareTests
         var slider = window.FindControl<Border>("SplitSlider")!;
         var overlay = window.FindControl<Image>("FileAOverlay")!;
         Assert.Equal(container.Bounds.Width / 2, slider.Margin.Left + slider.Bounds.Width / 2, 3);
-        Assert.Equal(container.Bounds.Width / 2, overlay.Bounds.X + overlay.Clip!.Bounds.Width, 3);
+        void ClipAtLine()
+        {
+            window.UpdateLayout();
+            Assert.Equal(container.Bounds.Width / 2, overlay.Bounds.X + overlay.Clip!.Bounds.Width, 3);
+        }
+        ClipAtLine();
 
         Button ToolbarButton(string tip) => window.GetVisualDescendants().OfType<Button>().Single(x => (string?)ToolTip.GetTip(x) == tip);
         void Space()
@@ -82,6 +91,10 @@ public class CompareTests
             window.KeyPressQwerty(PhysicalKey.Space, RawInputModifiers.None);
             window.KeyReleaseQwerty(PhysicalKey.Space, RawInputModifiers.None);
         }
+        MainWindowTests.Click(window, ToolbarButton("左右交换"));
+        ClipAtLine(); // A is now the portrait
+        MainWindowTests.Click(window, ToolbarButton("左右交换"));
+        ClipAtLine();
         MainWindowTests.Click(window, ToolbarButton("闪烁对比 (3)"));
         Space();
         Assert.True(vm.IsBlinking);

@@ -20,7 +20,8 @@ namespace StartTooler.Tests;
 /// </summary>
 public sealed class TestEnv : IAsyncDisposable
 {
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+    // Skia draws, so a photo decodes to its own size (headless drawing makes every bitmap 1×1).
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
 
     public string Root { get; } = Directory.CreateTempSubdirectory("st-test").FullName;
     public string Project => Path.Combine(Root, "project");
