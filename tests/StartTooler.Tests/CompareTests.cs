@@ -3,7 +3,6 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.VisualTree;
-using SkiaSharp;
 using StartTooler.Data;
 using StartTooler.ViewModels;
 using StartTooler.Views;
@@ -64,10 +63,7 @@ public class CompareTests
     {
         await using var env = await TestEnv.StartAsync(cloud: false);
         var a = new MediaFile { RelativePath = "a.png", FilePath = env.Photo("a.png", DateTime.Now) };
-        var b = new MediaFile { RelativePath = "b.png", FilePath = Path.Combine(env.Project, "b.png") };
-        using (var portrait = new SKBitmap(48, 64))
-        using (var file = System.IO.File.Create(b.FilePath))
-            portrait.Encode(file, SKEncodedImageFormat.Png, 100);
+        var b = new MediaFile { RelativePath = "b.png", FilePath = env.Photo("b.png", DateTime.Now, seed: 2, width: 48, height: 64) };
         using var vm = new CompareViewModel(a, b);
         var window = new CompareWindow { DataContext = vm };
         window.Show();

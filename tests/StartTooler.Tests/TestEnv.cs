@@ -53,12 +53,12 @@ public sealed class TestEnv : IAsyncDisposable
     }
 
     /// <summary>Writes a PNG of noise (sharp) or a flat gradient, dated at the given day.</summary>
-    public string Photo(string name, DateTime date, bool sharp = true, int seed = 1)
+    public string Photo(string name, DateTime date, bool sharp = true, int seed = 1, int width = 64, int height = 48)
     {
         var random = new Random(seed);
-        using var bitmap = new SKBitmap(64, 48);
-        for (var y = 0; y < 48; y++)
-            for (var x = 0; x < 64; x++)
+        using var bitmap = new SKBitmap(width, height);
+        for (var y = 0; y < height; y++)
+            for (var x = 0; x < width; x++)
                 bitmap.SetPixel(x, y, sharp ? new SKColor((byte)random.Next(256), (byte)random.Next(256), (byte)random.Next(256))
                                             : new SKColor((byte)(x * 2), (byte)(y * 2), 60));
         var path = Path.Combine(Project, name);
