@@ -35,14 +35,15 @@ public partial class StackSelectionWindow : Window
             {
                 Converter = CompareConverters.IsCurrentToBrush,
             });
-            // The status overlay goes on the border's background, drawn behind the image.
-            border.Bind(Border.BackgroundProperty, new Binding("Status")
+            // The status overlay lies over the image in one panel, so its tint shows on the photo.
+            var overlay = new Border();
+            overlay.Bind(Border.BackgroundProperty, new Binding("Status")
             {
                 Converter = CompareConverters.StatusToOverlay,
             });
 
             var image = new Image();
-            border.Child = image;
+            border.Child = new Panel { Children = { image, overlay } };
             image.Bind(Image.SourceProperty, new Binding("File.FilePath")
             {
                 Converter = LightboxConverters.FilePathToBitmap,

@@ -50,6 +50,18 @@ public class StackTests
 
         window.KeyPressQwerty(PhysicalKey.Digit2, RawInputModifiers.Control);
         Assert.True(vm.IsFilmstripView);
+        // The selected first photo's filmstrip tile is tinted over its picture.
+        var tile = window.FindControl<ItemsControl>("FilmstripItems")!.ContainerFromIndex(0)!;
+        uint TileCentre()
+        {
+            window.UpdateLayout();
+            var centre = tile.TranslatePoint(new Point(tile.Bounds.Width / 2, tile.Bounds.Height / 2), window)!.Value;
+            using var frame = window.CaptureRenderedFrame()!.Lock();
+            return (uint)System.Runtime.InteropServices.Marshal.ReadInt32(frame.Address, (int)centre.Y * frame.RowBytes + (int)centre.X * 4);
+        }
+        var selected = TileCentre();
+        vm.Photos[0].Status = PhotoStatus.Unjudged;
+        Assert.NotEqual(selected, TileCentre());
         window.KeyPressQwerty(PhysicalKey.Escape, RawInputModifiers.None);
         Assert.False(window.IsVisible);
     }
