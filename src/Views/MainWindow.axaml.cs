@@ -34,7 +34,7 @@ public partial class MainWindow : Window
     {
         var nameScope = new NameScope();
         window.BeginInit();
-        window.Bind(Window.TitleProperty, CompiledBinding(XamlIlHelpers.dhl()));
+        window.Bind(Window.TitleProperty, CompiledBinding(XamlIlHelpers.GetTitleInfo()));
         window.Width = 1200;
         window.Height = 800;
         window.MinWidth = 800;
@@ -64,7 +64,7 @@ public partial class MainWindow : Window
         AddShortcut(window, "Ctrl+D1", viewModel, XamlIlHelpers.GetNavigateToMediaCommandInfo());
         AddShortcut(window, "Ctrl+D2", viewModel, XamlIlHelpers.GetNavigateToUploadServerCommandInfo());
         AddShortcut(window, "Ctrl+D3", viewModel, XamlIlHelpers.GetNavigateToTrashCommandInfo());
-        AddShortcut(window, "Ctrl+D4", viewModel, XamlIlHelpers.cxh());
+        AddShortcut(window, "Ctrl+D4", viewModel, XamlIlHelpers.GetNavigateToSettingsCommandInfo());
 
         // Column 0 (80) is the navigation rail. Rows are title bar 38, toolbar 40, content, and
         // status bar 28.
@@ -133,10 +133,10 @@ public partial class MainWindow : Window
         // docked, so it fills the space that remains on the left.
         DockPanel.SetDock(backButton, Dock.Right);
         backButton.Bind(Button.CommandProperty, CompiledBinding(XamlIlHelpers.GetNavigateToMediaCommandInfo()));
-        // Back is shown when either flag is true, so it appears on the page shown by dhn and on
+        // Back is shown when either flag is true, so it appears on the upload server page and on
         // the trash page alike.
         var backVisibility = new MultiBinding { Converter = BoolConverters.Or };
-        backVisibility.Bindings.Add(CompiledBinding(XamlIlHelpers.dhn()));
+        backVisibility.Bindings.Add(CompiledBinding(XamlIlHelpers.GetIsUploadServerActiveInfo()));
         backVisibility.Bindings.Add(CompiledBinding(XamlIlHelpers.GetIsTrashActiveInfo()));
         backButton.Bind(Visual.IsVisibleProperty, backVisibility);
         var backContent = new StackPanel
@@ -167,24 +167,24 @@ public partial class MainWindow : Window
         toolbar.Children.Add(pageActionButton);
         pageActionButton.Classes.Add("secondary-button");
         DockPanel.SetDock(pageActionButton, Dock.Right);
-        // Content, command and enabled state all come from the object returned by dhq. If dhq is
+        // Content, command and enabled state all come from the UploadServer view model. If it is
         // null, the button shows nothing and has no command.
-        pageActionButton.Bind(ContentControl.ContentProperty, CompiledBinding(XamlIlHelpers.dhq(), XamlIlHelpers.dht()));
-        pageActionButton.Bind(Button.CommandProperty, CompiledBinding(XamlIlHelpers.dhq(), XamlIlHelpers.dhv()));
-        pageActionButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.dhq(), XamlIlHelpers.dhy()));
-        pageActionButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dhn()));
+        pageActionButton.Bind(ContentControl.ContentProperty, CompiledBinding(XamlIlHelpers.GetUploadServerInfo(), XamlIlHelpers.GetServerActionTextInfo()));
+        pageActionButton.Bind(Button.CommandProperty, CompiledBinding(XamlIlHelpers.GetUploadServerInfo(), XamlIlHelpers.GetToggleServerCommandInfo()));
+        pageActionButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.GetUploadServerInfo(), XamlIlHelpers.GetCanToggleServerInfo()));
+        pageActionButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetIsUploadServerActiveInfo()));
 
         var refreshButton = new Button { Margin = new Thickness(0, 0, 16, 0) };
         toolbar.Children.Add(refreshButton);
         refreshButton.Classes.Add("refresh-button");
         DockPanel.SetDock(refreshButton, Dock.Right);
-        refreshButton.Bind(Button.CommandProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.did()));
-        var refreshEnabled = CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dig());
-        // Refresh is enabled only while the string at dib.dig is neither null nor empty.
+        refreshButton.Bind(Button.CommandProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetRefreshCommandInfo()));
+        var refreshEnabled = CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetProjectPathInfo());
+        // Refresh is enabled only while the string at Gallery.ProjectPath is neither null nor empty.
         refreshEnabled.Converter = StringConverters.IsNotNullOrEmpty;
         refreshButton.Bind(InputElement.IsEnabledProperty, refreshEnabled);
         ToolTip.SetTip(refreshButton, "刷新扫描");
-        refreshButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dii()));
+        refreshButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetIsMediaActiveInfo()));
         var refreshContent = new StackPanel
         {
             Orientation = Orientation.Horizontal,
@@ -209,7 +209,7 @@ public partial class MainWindow : Window
         var sortCombo = new ComboBox();
         toolbar.Children.Add(sortCombo);
         DockPanel.SetDock(sortCombo, Dock.Right);
-        sortCombo.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dii()));
+        sortCombo.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetIsMediaActiveInfo()));
         ToolTip.SetTip(sortCombo, "排序方式");
         sortCombo.Classes.Add("sort-combo");
         sortCombo.Width = 100;
@@ -218,9 +218,9 @@ public partial class MainWindow : Window
         sortCombo.Items.Add(CreateSortItem("M12,2 L15,8 L22,9 L17,14 L18,21 L12,18 L6,21 L7,14 L2,9 L9,8 Z", "评分"));
         // The SelectedIndex binding relies on the order of the two items added above: 0 is time, 1
         // is rating.
-        sortCombo.Bind(SelectingItemsControl.SelectedIndexProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dil()));
+        sortCombo.Bind(SelectingItemsControl.SelectedIndexProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetSortIndexInfo()));
 
-        // This group is shown only when dii is true. Each button inside also has its own
+        // This group is shown only when IsMediaActive is true. Each button inside also has its own
         // visibility binding, so both conditions must hold.
         var selectionActions = new StackPanel
         {
@@ -230,50 +230,50 @@ public partial class MainWindow : Window
             VerticalAlignment = VerticalAlignment.Center,
         };
         toolbar.Children.Add(selectionActions);
-        selectionActions.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dii()));
+        selectionActions.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetIsMediaActiveInfo()));
 
-        var multiSelectButton = AddSelectionButton(selectionActions, "toolbar-button", "多选", XamlIlHelpers.din());
+        var multiSelectButton = AddSelectionButton(selectionActions, "toolbar-button", "多选", XamlIlHelpers.GetEnterMultiSelectCommandInfo());
         // Multi-select is hidden once the mode is active, and exitMultiSelectButton takes its
-        // place. It is also disabled while diq is true, the same flag that shows the cancel-upload
+        // place. It is also disabled while IsUploading is true, the same flag that shows the cancel-upload
         // button.
-        multiSelectButton.Bind(Visual.IsVisibleProperty, NegatedBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
-        multiSelectButton.Bind(InputElement.IsEnabledProperty, NegatedBinding(XamlIlHelpers.dib(), XamlIlHelpers.diq()));
+        multiSelectButton.Bind(Visual.IsVisibleProperty, NegatedBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
+        multiSelectButton.Bind(InputElement.IsEnabledProperty, NegatedBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsUploadingInfo()));
 
-        var exitMultiSelectButton = AddSelectionButton(selectionActions, "toolbar-button", "取消多选", XamlIlHelpers.dit());
-        exitMultiSelectButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        var exitMultiSelectButton = AddSelectionButton(selectionActions, "toolbar-button", "取消多选", XamlIlHelpers.GetExitMultiSelectCommandInfo());
+        exitMultiSelectButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
 
-        var selectAllButton = AddSelectionButton(selectionActions, "toolbar-button", "全选", XamlIlHelpers.div());
+        var selectAllButton = AddSelectionButton(selectionActions, "toolbar-button", "全选", XamlIlHelpers.GetSelectAllCommandInfo());
         ToolTip.SetTip(selectAllButton, "全选当前日期");
-        selectAllButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        selectAllButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
 
-        var invertButton = AddSelectionButton(selectionActions, "toolbar-button", "反选", XamlIlHelpers.dix());
+        var invertButton = AddSelectionButton(selectionActions, "toolbar-button", "反选", XamlIlHelpers.GetInvertSelectionCommandInfo());
         ToolTip.SetTip(invertButton, "反选当前日期");
-        invertButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        invertButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
 
-        var uploadButton = AddSelectionButton(selectionActions, "toolbar-button", "批量上传", XamlIlHelpers.diz());
-        // Upload, delete, AI and edit tags share djb as their enabled flag.
-        uploadButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.djb()));
-        uploadButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        var uploadButton = AddSelectionButton(selectionActions, "toolbar-button", "批量上传", XamlIlHelpers.GetUploadSelectedCommandInfo());
+        // Upload, delete, AI and edit tags share HasSelection as their enabled flag.
+        uploadButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetHasSelectionInfo()));
+        uploadButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
 
         var moreButton = new Button();
         selectionActions.Children.Add(moreButton);
         moreButton.Classes.Add("toolbar-button");
         moreButton.Content = "更多 ▾";
-        moreButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        moreButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
         moreButton.Margin = new Thickness(6, 0, 0, 0);
         var moreMenu = new MenuFlyout();
-        moreMenu.Items.Add(CreateMenuItem("反选", XamlIlHelpers.dix()));
-        moreMenu.Items.Add(CreateMenuItem("批量下载", XamlIlHelpers.djd()));
-        moreMenu.Items.Add(CreateMenuItem("释放本地空间", XamlIlHelpers.djf()));
+        moreMenu.Items.Add(CreateMenuItem("反选", XamlIlHelpers.GetInvertSelectionCommandInfo()));
+        moreMenu.Items.Add(CreateMenuItem("批量下载", XamlIlHelpers.GetDownloadSelectedCommandInfo()));
+        moreMenu.Items.Add(CreateMenuItem("释放本地空间", XamlIlHelpers.GetFreeLocalSpaceCommandInfo()));
         moreButton.Flyout = moreMenu;
 
-        var deleteButton = AddSelectionButton(selectionActions, "toolbar-button-danger", "删除", XamlIlHelpers.djh());
-        deleteButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.djb()));
-        deleteButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        var deleteButton = AddSelectionButton(selectionActions, "toolbar-button-danger", "删除", XamlIlHelpers.GetDeleteSelectedCommandInfo());
+        deleteButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetHasSelectionInfo()));
+        deleteButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
 
-        var aiButton = AddSelectionButton(selectionActions, "toolbar-button", null, XamlIlHelpers.djj());
-        aiButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.djb()));
-        aiButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        var aiButton = AddSelectionButton(selectionActions, "toolbar-button", null, XamlIlHelpers.GetStartAiTaggingCommandInfo());
+        aiButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetHasSelectionInfo()));
+        aiButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
         var aiContent = new StackPanel
         {
             Orientation = Orientation.Horizontal,
@@ -290,9 +290,9 @@ public partial class MainWindow : Window
         aiIcon.Stretch = Stretch.Uniform;
         aiContent.Children.Add(new TextBlock { Text = "开始AI" });
 
-        var editTagsButton = AddSelectionButton(selectionActions, "toolbar-button", null, XamlIlHelpers.djl());
-        editTagsButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.djb()));
-        editTagsButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        var editTagsButton = AddSelectionButton(selectionActions, "toolbar-button", null, XamlIlHelpers.GetEditTagsCommandInfo());
+        editTagsButton.Bind(InputElement.IsEnabledProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetHasSelectionInfo()));
+        editTagsButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
         ToolTip.SetTip(editTagsButton, "编辑选中文件的标签（替换 / 追加 / 删除）");
         var editTagsContent = new StackPanel
         {
@@ -311,15 +311,15 @@ public partial class MainWindow : Window
         editTagsIcon.Stretch = Stretch.Uniform;
         editTagsContent.Children.Add(new TextBlock { Text = "编辑标签" });
 
-        var cancelUploadButton = AddSelectionButton(selectionActions, "toolbar-button-danger", "取消上传", XamlIlHelpers.djn());
-        cancelUploadButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.diq()));
+        var cancelUploadButton = AddSelectionButton(selectionActions, "toolbar-button-danger", "取消上传", XamlIlHelpers.GetCancelUploadCommandInfo());
+        cancelUploadButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsUploadingInfo()));
 
-        var cancelTaggingButton = AddSelectionButton(selectionActions, "toolbar-button-danger", "取消打标", XamlIlHelpers.djp());
-        cancelTaggingButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.djs()));
+        var cancelTaggingButton = AddSelectionButton(selectionActions, "toolbar-button-danger", "取消打标", XamlIlHelpers.GetCancelTaggingCommandInfo());
+        cancelTaggingButton.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsTaggingInfo()));
 
         var selectedCountText = new TextBlock();
         selectionActions.Children.Add(selectedCountText);
-        var selectedCountBinding = CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dju());
+        var selectedCountBinding = CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetSelectedCountInfo());
         // Formats the count into the text, so a value of 3 shows as "已选 3 项".
         selectedCountBinding.StringFormat = "已选 {0} 项";
         selectedCountText.Bind(TextBlock.TextProperty, selectedCountBinding);
@@ -327,7 +327,7 @@ public partial class MainWindow : Window
         BindResource(selectedCountText, TextBlock.ForegroundProperty, "Text.Secondary");
         selectedCountText.VerticalAlignment = VerticalAlignment.Center;
         selectedCountText.Margin = new Thickness(8, 0, 0, 0);
-        selectedCountText.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dfa()));
+        selectedCountText.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetIsMultiSelectModeInfo()));
 
         // 左侧导航栏
         var railBorder = new Border { BorderThickness = new Thickness(0, 0, 1, 0) };
@@ -347,7 +347,7 @@ public partial class MainWindow : Window
         rootGrid.Children.Add(contentHost);
         Grid.SetColumn(contentHost, 1);
         Grid.SetRow(contentHost, 2);
-        contentHost.Bind(ContentControl.ContentProperty, CompiledBinding(XamlIlHelpers.djx()));
+        contentHost.Bind(ContentControl.ContentProperty, CompiledBinding(XamlIlHelpers.GetCurrentPageInfo()));
         // The content slides horizontally for 240 ms whenever the bound page view model changes.
         contentHost.PageTransition = new PageSlide
         {
@@ -379,7 +379,7 @@ public partial class MainWindow : Window
         Grid.SetRow(toastLayer, 2);
         var toastList = new ItemsControl();
         toastLayer.Children.Add(toastList);
-        var toastBinding = CompiledBinding(XamlIlHelpers.djz());
+        var toastBinding = CompiledBinding(XamlIlHelpers.GetNotificationItemsInfo());
         // Source is the static NotificationService.Current and not the DataContext, so toasts
         // appear whichever page is active.
         toastBinding.Source = NotificationService.Current;
@@ -406,7 +406,7 @@ public partial class MainWindow : Window
         var summaryText = new TextBlock();
         statusDock.Children.Add(summaryText);
         DockPanel.SetDock(summaryText, Dock.Left);
-        summaryText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dkb()));
+        summaryText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetSummaryTextInfo()));
         summaryText.FontSize = 11;
         BindResource(summaryText, TextBlock.ForegroundProperty, "Text.Secondary");
         summaryText.VerticalAlignment = VerticalAlignment.Center;
@@ -414,22 +414,22 @@ public partial class MainWindow : Window
         var detailText = new TextBlock();
         statusDock.Children.Add(detailText);
         DockPanel.SetDock(detailText, Dock.Left);
-        detailText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.dib(), XamlIlHelpers.dkd()));
+        detailText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), XamlIlHelpers.GetDetailTextInfo()));
         detailText.FontSize = 11;
         BindResource(detailText, TextBlock.ForegroundProperty, "Text.Disabled");
         detailText.VerticalAlignment = VerticalAlignment.Center;
         detailText.Margin = new Thickness(16, 0, 0, 0);
-        detailText.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.dii()));
+        detailText.Bind(Visual.IsVisibleProperty, CompiledBinding(XamlIlHelpers.GetIsMediaActiveInfo()));
 
         var messageText = new TextBlock();
         statusDock.Children.Add(messageText);
         DockPanel.SetDock(messageText, Dock.Left);
-        messageText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.dkg()));
+        messageText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.GetStatusMessageInfo()));
         messageText.FontSize = 11;
         BindResource(messageText, TextBlock.ForegroundProperty, "Text.Tertiary");
         messageText.VerticalAlignment = VerticalAlignment.Center;
         messageText.Margin = new Thickness(16, 0, 0, 0);
-        var messageVisibility = CompiledBinding(XamlIlHelpers.dkg());
+        var messageVisibility = CompiledBinding(XamlIlHelpers.GetStatusMessageInfo());
         messageVisibility.Converter = StringConverters.IsNotNullOrEmpty;
         messageText.Bind(Visual.IsVisibleProperty, messageVisibility);
 
@@ -465,7 +465,7 @@ public partial class MainWindow : Window
         historyScroller.Content = historyList;
         // History binds through the DataContext, unlike the toast list, which uses an explicit
         // Source.
-        historyList.Bind(ItemsControl.ItemsSourceProperty, CompiledBinding(XamlIlHelpers.dki()));
+        historyList.Bind(ItemsControl.ItemsSourceProperty, CompiledBinding(XamlIlHelpers.GetNotificationHistoryInfo()));
         historyList.ItemTemplate = new FuncDataTemplate(typeof(NotificationItem),
             (_, _) => (Control)XamlClosure_11.Build_9(serviceProvider));
         historyButton.Flyout = historyFlyout;
@@ -485,11 +485,11 @@ public partial class MainWindow : Window
         DockPanel.SetDock(serviceStatus, Dock.Right);
         var serviceDot = new Ellipse { Width = 8, Height = 8 };
         serviceStatus.Children.Add(serviceDot);
-        serviceDot.Bind(Shape.FillProperty, CompiledBinding(XamlIlHelpers.dkq()));
+        serviceDot.Bind(Shape.FillProperty, CompiledBinding(XamlIlHelpers.GetServiceStatusBrushInfo()));
         serviceDot.VerticalAlignment = VerticalAlignment.Center;
         var serviceText = new TextBlock();
         serviceStatus.Children.Add(serviceText);
-        serviceText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.dks()));
+        serviceText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.GetServiceStatusTextInfo()));
         serviceText.FontSize = 11;
         BindResource(serviceText, TextBlock.ForegroundProperty, "Text.Secondary");
         serviceText.VerticalAlignment = VerticalAlignment.Center;
@@ -505,7 +505,7 @@ public partial class MainWindow : Window
         DockPanel.SetDock(networkStatus, Dock.Right);
         var networkDot = new Ellipse { Width = 8, Height = 8 };
         networkStatus.Children.Add(networkDot);
-        var networkColor = CompiledBinding(XamlIlHelpers.dkv());
+        var networkColor = CompiledBinding(XamlIlHelpers.GetIsNetworkAvailableInfo());
         // Only the converter comes from resources. The as cast leaves the converter null when the
         // key is absent, and the raw bool then passes through.
         networkColor.Converter = window.FindResource("BoolToNetworkColor") as IValueConverter;
@@ -513,7 +513,7 @@ public partial class MainWindow : Window
         networkDot.VerticalAlignment = VerticalAlignment.Center;
         var networkText = new TextBlock();
         networkStatus.Children.Add(networkText);
-        var networkLabel = CompiledBinding(XamlIlHelpers.dkv());
+        var networkLabel = CompiledBinding(XamlIlHelpers.GetIsNetworkAvailableInfo());
         networkLabel.Converter = window.FindResource("BoolToNetworkText") as IValueConverter;
         networkText.Bind(TextBlock.TextProperty, networkLabel);
         networkText.FontSize = 11;
@@ -523,7 +523,7 @@ public partial class MainWindow : Window
         var diskSpaceText = new TextBlock();
         statusDock.Children.Add(diskSpaceText);
         DockPanel.SetDock(diskSpaceText, Dock.Right);
-        diskSpaceText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.dky()));
+        diskSpaceText.Bind(TextBlock.TextProperty, CompiledBinding(XamlIlHelpers.GetDiskSpaceTextInfo()));
         diskSpaceText.FontSize = 11;
         BindResource(diskSpaceText, TextBlock.ForegroundProperty, "Text.Secondary");
         diskSpaceText.VerticalAlignment = VerticalAlignment.Center;
@@ -597,8 +597,8 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Adds a toolbar button to the panel and binds its Command through dib, so every command here
-    /// is looked up on the object dib returns and not on the window view model. A null content
+    /// Adds a toolbar button to the panel and binds its Command through Gallery, so every command here
+    /// is looked up on the GalleryViewModel and not on the window view model. A null content
     /// leaves the button empty, and the caller then fills it with an icon and text.
     /// </summary>
     private static Button AddSelectionButton(Panel panel, string className, object? content, IPropertyInfo command)
@@ -608,17 +608,17 @@ public partial class MainWindow : Window
         button.Classes.Add(className);
         if (content != null)
             button.Content = content;
-        button.Bind(Button.CommandProperty, CompiledBinding(XamlIlHelpers.dib(), command));
+        button.Bind(Button.CommandProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), command));
         return button;
     }
 
     /// <summary>
-    /// Menu entry whose command also resolves through dib, the same object the toolbar buttons use.
+    /// Menu entry whose command also resolves through Gallery, the same object the toolbar buttons use.
     /// </summary>
     private static MenuItem CreateMenuItem(string header, IPropertyInfo command)
     {
         var item = new MenuItem { Header = header };
-        item.Bind(MenuItem.CommandProperty, CompiledBinding(XamlIlHelpers.dib(), command));
+        item.Bind(MenuItem.CommandProperty, CompiledBinding(XamlIlHelpers.GetGalleryInfo(), command));
         return item;
     }
 
@@ -661,16 +661,16 @@ public partial class MainWindow : Window
         => CreateBinding(true, properties);
 
     /// <summary>
-    /// Builds a compiled binding path from a chain of property infos, read left to right: (dib,
-    /// djb) reads property djb on the object returned by dib. Every step uses an
+    /// Builds a compiled binding path from a chain of property infos, read left to right: (Gallery,
+    /// HasSelection) reads property HasSelection on the object that Gallery returns. Every step uses an
     /// INotifyPropertyChanged accessor, so each link must raise PropertyChanged for the bound
     /// control to update.
     /// </summary>
     private static CompiledBindingExtension CreateBinding(bool negate, IPropertyInfo[] properties)
     {
         // Opens a compiled path with one binding-level flag, then appends each property accessor
-        // in order. With negate, the Not is applied once to the end value, so a path like (dib,
-        // dfa) yields the inverse of that flag.
+        // in order. With negate, the Not is applied once to the end value, so a path like (Gallery,
+        // IsMultiSelectMode) yields the inverse of that flag.
         var builder = new CompiledBindingPathBuilder(1);
         if (negate)
             builder = builder.Not();
