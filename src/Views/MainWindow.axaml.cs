@@ -52,8 +52,8 @@ public partial class MainWindow : Window
         var resources = (ResourceDictionary)window.Resources;
         // Deferred entries are built the first time they are looked up. The FindResource calls for
         // the network status dot and text depend on these keys existing.
-        resources.AddDeferred("BoolToNetworkColor", XamlClosure_11.Build_1);
-        resources.AddDeferred("BoolToNetworkText", XamlClosure_11.Build_2);
+        resources.AddDeferred("BoolToNetworkColor", MainWindowBuilders.BuildNetworkColorConverter);
+        resources.AddDeferred("BoolToNetworkText", MainWindowBuilders.BuildNetworkTextConverter);
 
         // The view model is created here and not taken from serviceProvider. Shortcuts and
         // top-level bindings all point at this one instance.
@@ -358,13 +358,13 @@ public partial class MainWindow : Window
         // template here is not matched by any of these templates. Each view is built through
         // serviceProvider.
         contentHost.DataTemplates.Add(new FuncDataTemplate(typeof(GalleryViewModel),
-            (_, _) => (Control)XamlClosure_11.Build_3(serviceProvider)));
+            (_, _) => (Control)MainWindowBuilders.BuildGalleryView(serviceProvider)));
         contentHost.DataTemplates.Add(new FuncDataTemplate(typeof(SettingsViewModel),
-            (_, _) => (Control)XamlClosure_11.Build_4(serviceProvider)));
+            (_, _) => (Control)MainWindowBuilders.BuildSettingsView(serviceProvider)));
         contentHost.DataTemplates.Add(new FuncDataTemplate(typeof(UploadServerViewModel),
-            (_, _) => (Control)XamlClosure_11.Build_5(serviceProvider)));
+            (_, _) => (Control)MainWindowBuilders.BuildUploadServerView(serviceProvider)));
         contentHost.DataTemplates.Add(new FuncDataTemplate(typeof(TrashViewModel),
-            (_, _) => (Control)XamlClosure_11.Build_6(serviceProvider)));
+            (_, _) => (Control)MainWindowBuilders.BuildTrashView(serviceProvider)));
 
         // 悬浮通知条
         var toastLayer = new Panel
@@ -384,9 +384,9 @@ public partial class MainWindow : Window
         // appear whichever page is active.
         toastBinding.Source = NotificationService.Current;
         toastList.Bind(ItemsControl.ItemsSourceProperty, toastBinding);
-        toastList.ItemsPanel = new FuncTemplate<Panel>(() => (Panel)XamlClosure_11.Build_7(serviceProvider));
+        toastList.ItemsPanel = new FuncTemplate<Panel>(() => (Panel)MainWindowBuilders.BuildToastItemsPanel(serviceProvider));
         toastList.ItemTemplate = new FuncDataTemplate(typeof(NotificationItem),
-            (_, _) => (Control)XamlClosure_11.Build_8(serviceProvider));
+            (_, _) => (Control)MainWindowBuilders.BuildToast(serviceProvider));
 
         // 底部操作栏
         var bottomBar = new Border
@@ -467,7 +467,7 @@ public partial class MainWindow : Window
         // Source.
         historyList.Bind(ItemsControl.ItemsSourceProperty, CompiledBinding(XamlIlHelpers.GetNotificationHistoryInfo()));
         historyList.ItemTemplate = new FuncDataTemplate(typeof(NotificationItem),
-            (_, _) => (Control)XamlClosure_11.Build_9(serviceProvider));
+            (_, _) => (Control)MainWindowBuilders.BuildHistoryEntry(serviceProvider));
         historyButton.Flyout = historyFlyout;
         var bellIcon = new PathIcon { Data = window.FindResource("Icon.Bell") as Geometry };
         historyButton.Content = bellIcon;

@@ -64,28 +64,28 @@ public partial class MainWindow
         viewModel.StatusMessage = $"已导入 {count} 张照片";
     }
 
-    private static class XamlClosure_11
+    private static class MainWindowBuilders
     {
-        public static object Build_1(IServiceProvider serviceProvider)
+        public static object BuildNetworkColorConverter(IServiceProvider serviceProvider)
             => new FuncValueConverter<bool, IBrush>(online => online ? Brushes.MediumSeaGreen : Brushes.IndianRed);
 
-        public static object Build_2(IServiceProvider serviceProvider)
+        public static object BuildNetworkTextConverter(IServiceProvider serviceProvider)
             => new FuncValueConverter<bool, string>(online => online ? "云端在线" : "云端离线");
 
-        public static object Build_3(IServiceProvider serviceProvider) => new GalleryView();
+        public static object BuildGalleryView(IServiceProvider serviceProvider) => new GalleryView();
 
-        public static object Build_4(IServiceProvider serviceProvider) => new SettingsView();
+        public static object BuildSettingsView(IServiceProvider serviceProvider) => new SettingsView();
 
-        public static object Build_5(IServiceProvider serviceProvider) => new UploadServerView();
+        public static object BuildUploadServerView(IServiceProvider serviceProvider) => new UploadServerView();
 
-        public static object Build_6(IServiceProvider serviceProvider) => new TrashView();
+        public static object BuildTrashView(IServiceProvider serviceProvider) => new TrashView();
 
-        public static object Build_7(IServiceProvider serviceProvider) => new StackPanel { Spacing = 4 };
+        public static object BuildToastItemsPanel(IServiceProvider serviceProvider) => new StackPanel { Spacing = 4 };
 
-        public static object Build_8(IServiceProvider serviceProvider) => new NotificationCard();
+        public static object BuildToast(IServiceProvider serviceProvider) => new NotificationCard();
 
         /// <summary>One entry of the notification history.</summary>
-        public static object Build_9(IServiceProvider serviceProvider)
+        public static object BuildHistoryEntry(IServiceProvider serviceProvider)
         {
             var title = new TextBlock { FontSize = 12, FontWeight = FontWeight.SemiBold };
             title.Bind(TextBlock.TextProperty, new Binding("Title"));
