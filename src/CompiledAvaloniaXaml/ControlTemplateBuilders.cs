@@ -14,7 +14,7 @@ namespace CompiledAvaloniaXaml
         /// The Button template: a Border that carries the button's brushes and corner radius, with
         /// the content presenter inside it. The styles reach both through /template/.
         /// </summary>
-        public static object Build_1(IServiceProvider serviceProvider)
+        public static object BuildButtonTemplate(IServiceProvider serviceProvider)
         {
             var border = new Border();
             Template(border, Border.BackgroundProperty, TemplatedControl.BackgroundProperty);

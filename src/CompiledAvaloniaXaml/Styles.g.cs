@@ -46,7 +46,7 @@ namespace CompiledAvaloniaXaml
                     Value(TemplatedControl.TemplateProperty, new ControlTemplate
                     {
                         TargetType = typeof(Button),
-                        Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(ControlTemplateBuilders.Build_1, serviceProvider),
+                        Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(ControlTemplateBuilders.BuildButtonTemplate, serviceProvider),
                     }),
                 }
             });
