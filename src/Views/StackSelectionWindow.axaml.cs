@@ -17,10 +17,10 @@ public partial class StackSelectionWindow : Window
         // Bindings are compiled against StackSelectionViewModel, so the DataContext must be that
         // type.
         DataContext = viewModel;
-        GridItems.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)XamlClosure_14.BuildWrapPanelRoot(null!));
-        FilmstripItems.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)XamlClosure_14.BuildStackPanelRoot(null!));
-        GridItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)XamlClosure_14.BuildCardContent(null!));
-        FilmstripItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)XamlClosure_14.BuildContent(null!));
+        GridItems.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)StackSelectionWindowBuilders.BuildWrapPanelRoot(null!));
+        FilmstripItems.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)StackSelectionWindowBuilders.BuildStackPanelRoot(null!));
+        GridItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)StackSelectionWindowBuilders.BuildGridCard(null!));
+        FilmstripItems.ItemTemplate = new FuncDataTemplate<StackPhotoItem>((_, _) => (Control)StackSelectionWindowBuilders.BuildFilmstripTile(null!));
         // Also on the way down: focus navigation takes the arrow keys before they bubble up here.
         AddHandler(KeyDownEvent, OnKeyDown, Avalonia.Interactivity.RoutingStrategies.Tunnel);
         viewModel.CloseRequested += (_, _) => Close();

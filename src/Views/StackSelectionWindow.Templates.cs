@@ -12,7 +12,7 @@ namespace StartTooler.Views;
 
 public partial class StackSelectionWindow : Window
 {
-    private partial class XamlClosure_14
+    private partial class StackSelectionWindowBuilders
     {
         public static object BuildWrapPanelRoot(IServiceProvider serviceProvider)
         {
@@ -22,7 +22,7 @@ public partial class StackSelectionWindow : Window
             return panel;
         }
 
-        public static object BuildCardContent(IServiceProvider serviceProvider)
+        public static object BuildGridCard(IServiceProvider serviceProvider)
         {
             // Margins only on the right and bottom, so each card takes 192 by 212 in the wrap
             // panel and the first row and column sit flush with the edge.

@@ -14,13 +14,13 @@ namespace StartTooler.Views;
 
 public partial class StackSelectionWindow : Window
 {
-    private partial class XamlClosure_14
+    private partial class StackSelectionWindowBuilders
     {
         /// <summary>
         /// Builds one thumbnail tile per stack entry; bindings have no Source, so they resolve
         /// against the entry supplied as DataContext.
         /// </summary>
-        public static object BuildContent(IServiceProvider serviceProvider)
+        public static object BuildFilmstripTile(IServiceProvider serviceProvider)
         {
             var border = new Border
             {
