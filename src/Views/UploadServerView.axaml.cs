@@ -23,9 +23,9 @@ namespace StartTooler.Views
             // layout loads.
             InitializeComponent();
             PresetList.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)UploadServerViewBuilders.BuildRootWrapPanel(null!));
-            PresetList.ItemTemplate = new FuncDataTemplate<int>((_, _) => (Control)UploadServerViewBuilders.BuildSecondaryButton(null!));
+            PresetList.ItemTemplate = new FuncDataTemplate<int>((_, _) => (Control)UploadServerViewBuilders.BuildPresetButton(null!));
             AddressList.ItemTemplate = new FuncDataTemplate<string>((_, _) => (Control)UploadServerViewBuilders.BuildIpCopyRow(null!));
-            ReceivedList.ItemTemplate = new FuncDataTemplate<ReceivedFile>((_, _) => (Control)UploadServerViewBuilders.BuildStatusPanel(null!));
+            ReceivedList.ItemTemplate = new FuncDataTemplate<ReceivedFile>((_, _) => (Control)UploadServerViewBuilders.BuildReceivedFileRow(null!));
         }
     }
 }

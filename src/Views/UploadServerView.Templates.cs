@@ -38,7 +38,7 @@ public partial class UploadServerView : UserControl
             return panel;
         }
 
-        public static object BuildSecondaryButton(IServiceProvider serviceProvider)
+        public static object BuildPresetButton(IServiceProvider serviceProvider)
         {
             var button = new Button();
             // The empty binding is the item itself, so the preset value is both the label and the
@@ -52,7 +52,7 @@ public partial class UploadServerView : UserControl
             return button;
         }
 
-        public static object BuildStatusPanel(IServiceProvider serviceProvider)
+        public static object BuildReceivedFileRow(IServiceProvider serviceProvider)
         {
             var panel = new StackPanel
             {
