@@ -4,7 +4,6 @@ using Avalonia.Controls;
 using Avalonia.Controls.Presenters;
 using Avalonia.Controls.Primitives;
 using Avalonia.Data;
-using Avalonia.Layout;
 
 namespace CompiledAvaloniaXaml
 {
@@ -33,6 +32,6 @@ namespace CompiledAvaloniaXaml
         }
 
         private static void Template(Control control, AvaloniaProperty property, AvaloniaProperty source)
-            => control.Bind(property, (IBinding)new TemplateBinding(source));
+            => control.Bind(property, new TemplateBinding(source));
     }
 }

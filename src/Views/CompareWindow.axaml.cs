@@ -147,7 +147,7 @@ namespace StartTooler.Views
             var splitX = vm.SplitPosition * width;
             // Photo A is clipped to the left of the split so photo B shows through on the right. The
             // clip is in the image's own coordinates, which start where the centred image does.
-            FileAOverlay.Clip = new Avalonia.Media.RectangleGeometry(new Rect(0, 0, Math.Max(0, splitX - FileAOverlay.Bounds.X), containerHeight));
+            FileAOverlay.Clip = new RectangleGeometry(new Rect(0, 0, Math.Max(0, splitX - FileAOverlay.Bounds.X), containerHeight));
         }
 
         protected override void OnSizeChanged(SizeChangedEventArgs e)

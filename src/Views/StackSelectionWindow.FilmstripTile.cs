@@ -1,14 +1,9 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Data;
-using Avalonia.Input;
-using Avalonia.Interactivity;
-using Avalonia.Markup.Xaml;
 using Avalonia.Media;
-using CommunityToolkit.Mvvm.Input;
 using StartTooler.Converters;
 using System;
-using System.Text.Json;
 
 namespace StartTooler.Views;
 

@@ -13,13 +13,12 @@ using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using StartTooler.Converters;
 using StartTooler.Data;
-using StartTooler.ViewModels;
 
 namespace StartTooler.Views;
 
 public partial class TrashView : UserControl
 {
-  private readonly Converters.SessionBitmapConverter _bitmapConverter = new();
+  private readonly SessionBitmapConverter _bitmapConverter = new();
 
   public TrashView()
   {
