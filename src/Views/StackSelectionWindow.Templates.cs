@@ -73,7 +73,7 @@ public partial class StackSelectionWindow : Window
             {
                 FontSize = 42,
                 FontWeight = FontWeight.Bold,
-                Foreground = new ImmutableSolidColorBrush(0xFFFFFFFF),
+                Foreground = Brushes.White,
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center
             };
@@ -100,7 +100,7 @@ public partial class StackSelectionWindow : Window
             var fileName = new TextBlock
             {
                 FontSize = 10,
-                Foreground = new ImmutableSolidColorBrush(0xFFFFFFFF),
+                Foreground = Brushes.White,
                 TextTrimming = TextTrimming.CharacterEllipsis
             };
             fileName.Bind(TextBlock.TextProperty, new Binding("File.FileName"));

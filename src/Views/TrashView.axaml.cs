@@ -249,7 +249,7 @@ public partial class TrashView : UserControl
       Width = 64,
       Height = 64,
       StrokeThickness = 1,
-      Fill = new ImmutableSolidColorBrush(0x00FFFFFF),
+      Fill = Brushes.Transparent,
       Opacity = 0.4,
       HorizontalAlignment = HorizontalAlignment.Center,
     };
